@@ -6,6 +6,10 @@ using Zalvotia.Ics.AccessControl.AccessControlClients.Dtos;
 using Zalvotia.Ics.AccessControl.Records;
 using Zalvotia.Ics.AccessControl.Records.Dtos;
 using Zalvotia.Ics.AccessControl.Records.Etos;
+using Zalvotia.Ics.OrganizationUnit.Employees;
+using Zalvotia.Ics.OrganizationUnit.Employees.Dtos;
+using Zalvotia.Ics.OrganizationUnit.Vehicles;
+using Zalvotia.Ics.OrganizationUnit.Vehicles.Dtos;
 
 namespace Zalvotia.Ics.AccessControl;
 
@@ -65,6 +69,13 @@ public class AccessControlApplicationAutoMapperProfile : Profile
     .ForMember(x => x.ClientName, options => options.Ignore())
     .ForMember(x => x.EmployeeName, options => options.Ignore());
         CreateMap<CreateUpdateAccessPersonRecordDto, AccessPersonRecord>(MemberList.Source);
+
+        CreateMap<Employee, EmployeeDto>()
+            .ForMember(dest => dest.TypeName, options => options.Ignore())
+            .ForMember(dest => dest.DepartmentName, options => options.Ignore());
+        CreateMap<Vehicle, VehicleDto>()
+            .ForMember(dest => dest.TypeName, options => options.Ignore())
+            .ForMember(dest => dest.DepartmentName, options => options.Ignore());
 
     }
 }

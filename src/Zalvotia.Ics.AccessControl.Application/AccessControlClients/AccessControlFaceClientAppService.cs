@@ -1,4 +1,3 @@
-using Zalvotia.Ics.AccessControl.Domain.Shared;
 using Zalvotia.Ics.AccessControl.AccessControlClients.Dtos;
 using Zalvotia.Ics.Face.Clients;
 using Microsoft.Extensions.Logging;
