@@ -27,4 +27,23 @@ public class AccessControlAreaTests(AccessControlHost host) : IClassFixture<Acce
         Assert.Equal(HttpStatusCode.Forbidden, response.StatusCode);
         Assert.Contains("AccessControl.AccessControlArea.Create", await response.Content.ReadAsStringAsync());
     }
+
+    [Fact]
+    public async Task UpdateGetDeleteAndPagedListSortedByIndex()
+    {
+        var north = await host.PostAsync<AccessControlAreaDto>("access-control-area", new { name = "North", index = 9 });
+        var south = await host.PostAsync<AccessControlAreaDto>("access-control-area", new { name = "South", index = 8 });
+        await host.PostAsync<AccessControlAreaDto>("access-control-area", new { name = "West", index = 5 });
+
+        await host.SendAsync<AccessControlAreaDto>(HttpMethod.Put, $"access-control-area/{north.Id}", new { name = "North 2", index = 3 });
+        Assert.Equal("North 2", (await host.GetAsync<AccessControlAreaDto>($"access-control-area/{north.Id}")).Name);
+        var page = await host.GetAsync<PagedResultDto<AccessControlAreaDto>>("access-control-area?maxResultCount=100");
+        Assert.Equal(page.Items.OrderBy(x => x.Index).Select(x => x.Id), page.Items.Select(x => x.Id));
+        var second = await host.GetAsync<PagedResultDto<AccessControlAreaDto>>("access-control-area?skipCount=1&maxResultCount=1");
+        Assert.Equal(page.TotalCount, second.TotalCount);
+        Assert.Equal(page.Items[1].Id, Assert.Single(second.Items).Id);
+
+        await host.SendAsync<string>(HttpMethod.Delete, $"access-control-area/{south.Id}");
+        Assert.Equal(HttpStatusCode.NotFound, (await host.SendAsync(HttpMethod.Get, $"access-control-area/{south.Id}")).StatusCode);
+    }
 }
