@@ -126,18 +126,18 @@ namespace Zalvotia.Ics.AccessControl.Records
                         .WhereIf(input.ClientId != null, x => x.ClientId == input.ClientId)
                         .WhereIf(input.AreaId != null, x => x.AreaId == input.AreaId)
                         .WhereIf(input.DepartmentId != null, x => x.DepartmentId == input.DepartmentId)
-                        .WhereIf(input.EmployeeTypeId != null, x => x.DepartmentId == input.EmployeeTypeId)
+                        .WhereIf(input.EmployeeTypeId != null, x => x.TypeId == input.EmployeeTypeId)
     ;
 
             if (input.MemberType is not null)
             {
                 if (input.MemberType == Zalvotia.Ics.AccessControl.Enum.AccessControlMemberType.人员)
                 {
-                    queryable = queryable.Where(x => x.VehicleId != null);
+                    queryable = queryable.Where(x => x.VehicleId == null);
                 }
                 else if (input.MemberType == Zalvotia.Ics.AccessControl.Enum.AccessControlMemberType.车辆)
                 {
-                    queryable = queryable.Where(x => x.VehicleId == null);
+                    queryable = queryable.Where(x => x.VehicleId != null);
                 }
 
             }
