@@ -36,14 +36,14 @@ public class AccessControlAreaEmployeeTests(AccessControlHost host) : IClassFixt
         Assert.Equal(("Li", "R&D", "Staff"), (granted.Name, granted.DepartmentName, granted.TypeName));
         var others = await host.GetAsync<PagedResultDto<EmployeeDto>>($"access-control-area-employee/not-select-employee-list?areaId={area.Id}&departmentId={department.Id}");
         Assert.Equal("Wang", Assert.Single(others.Items).Name);
-        Assert.Equal(["LAB1", "LAB2"], DevSns(XztecoDevCustEnum.Create));
+        Assert.Equal(["LAB1", "LAB2"], await DevSns(XztecoDevCustEnum.Create));
 
         await host.SendAsync<string>(HttpMethod.Delete, $"access-control-area-employee?areaId={area.Id}&employeeId={li.Id}");
 
         Assert.Empty((await host.GetAsync<PagedResultDto<EmployeeDto>>($"access-control-area-employee/employee-list?areaId={area.Id}")).Items);
-        Assert.Equal(["LAB1", "LAB2"], DevSns(XztecoDevCustEnum.Delete));
+        Assert.Equal(["LAB1", "LAB2"], await DevSns(XztecoDevCustEnum.Delete));
 
-        IEnumerable<string> DevSns(XztecoDevCustEnum status) => host.ListAsync<XztecoDevCust>().Result
+        async Task<IEnumerable<string>> DevSns(XztecoDevCustEnum status) => (await host.ListAsync<XztecoDevCust>())
             .Where(x => x.AsyncId == li.Id.ToString() && x.Status == status).Select(x => x.DevSn).Distinct().Order();
     }
 
