@@ -65,10 +65,11 @@ namespace Volo.Abp.Application.Services
         protected ICurrentTenant CurrentTenant => LazyServiceProvider.GetRequiredService<ICurrentTenant>();
 
         /// <summary>A policy is granted when the configuration key Permissions:{policyName} is true; an unset name is not checked.</summary>
-        protected void CheckPolicy(string policyName)
+        protected Task CheckPolicyAsync(string policyName)
         {
             if (!string.IsNullOrEmpty(policyName) && !LazyServiceProvider.GetRequiredService<IConfiguration>().GetValue<bool>("Permissions:" + policyName))
                 throw new AbpAuthorizationException($"Authorization failed! Given policy has not granted: {policyName}");
+            return Task.CompletedTask;
         }
     }
 
@@ -81,13 +82,13 @@ namespace Volo.Abp.Application.Services
 
         public virtual async Task<TEntityDto> GetAsync(TKey id)
         {
-            CheckPolicy(GetPolicyName);
+            await CheckPolicyAsync(GetPolicyName);
             return await MapToGetOutputDtoAsync(await Repository.GetAsync(id));
         }
 
         public virtual async Task<PagedResultDto<TEntityDto>> GetListAsync(TGetListInput input)
         {
-            CheckPolicy(GetListPolicyName);
+            await CheckPolicyAsync(GetListPolicyName);
             var query = await CreateFilteredQueryAsync(input);
             var totalCount = query.Count();
             query = ApplySorting(query, input);
@@ -125,13 +126,13 @@ namespace Volo.Abp.Application.Services
 
         public virtual async Task<TEntityDto> CreateAsync(TCreateInput input)
         {
-            CheckPolicy(CreatePolicyName);
+            await CheckPolicyAsync(CreatePolicyName);
             return await MapToGetOutputDtoAsync(await Repository.InsertAsync(ObjectMapper.Map<TCreateInput, TEntity>(input)));
         }
 
         public virtual async Task<TEntityDto> UpdateAsync(TKey id, TUpdateInput input)
         {
-            CheckPolicy(UpdatePolicyName);
+            await CheckPolicyAsync(UpdatePolicyName);
             var entity = await Repository.GetAsync(id);
             ObjectMapper.Map(input, entity);
             return await MapToGetOutputDtoAsync(await Repository.UpdateAsync(entity));
@@ -139,7 +140,7 @@ namespace Volo.Abp.Application.Services
 
         public virtual async Task DeleteAsync(TKey id)
         {
-            CheckPolicy(DeletePolicyName);
+            await CheckPolicyAsync(DeletePolicyName);
             await Repository.DeleteAsync(await Repository.GetAsync(id));
         }
     }

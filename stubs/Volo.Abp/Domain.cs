@@ -49,6 +49,8 @@ namespace Volo.Abp.Domain.Entities.Events
     {
         public TEntity Entity { get; } = entity;
     }
+
+    public class EntityDeletedEventData<TEntity>(TEntity entity) : EntityChangedEventData<TEntity>(entity);
 }
 
 namespace Volo.Abp.EventBus

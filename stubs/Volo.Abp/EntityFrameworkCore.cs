@@ -1,5 +1,6 @@
 // Stand-in for the ABP Framework (Volo.Abp), written from this project's callers: the EF Core repository, which saves
-// each change, then hands EntityChangedEventData<TEntity> to the local event handlers of that type.
+// each change, then hands EntityChangedEventData<TEntity> (EntityDeletedEventData<TEntity> for a delete) to the local
+// event handlers of that type.
 using System.Linq.Expressions;
 using Microsoft.EntityFrameworkCore;
 using Volo.Abp.DependencyInjection;
@@ -37,14 +38,14 @@ namespace Volo.Abp.Domain.Repositories.EntityFrameworkCore
                 softDelete.IsDeleted = true;
             else
                 DbContext.Remove(entity);
-            return SaveAsync(entity);
+            return SaveAsync(entity, new EntityDeletedEventData<TEntity>(entity));
         }
 
-        protected async Task<TEntity> SaveAsync(TEntity entity)
+        protected async Task<TEntity> SaveAsync(TEntity entity, EntityChangedEventData<TEntity> eventData = null)
         {
             await DbContext.SaveChangesAsync();
             foreach (var handler in ServiceProvider.GetServices<ILocalEventHandler<EntityChangedEventData<TEntity>>>())
-                await handler.HandleEventAsync(new EntityChangedEventData<TEntity>(entity));
+                await handler.HandleEventAsync(eventData ?? new EntityChangedEventData<TEntity>(entity));
             return entity;
         }
     }

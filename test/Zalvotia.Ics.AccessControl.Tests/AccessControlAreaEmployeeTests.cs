@@ -1,4 +1,7 @@
+using System.Net;
+using Microsoft.Extensions.DependencyInjection;
 using Volo.Abp.Application.Dtos;
+using Volo.Abp.Domain.Repositories;
 using Xunit;
 using Zalvotia.Ics.AccessControl.AccessControlAreas;
 using Zalvotia.Ics.AccessControl.AccessControlAreas.Dtos;
@@ -75,11 +78,32 @@ public class AccessControlAreaEmployeeTests(AccessControlHost host) : IClassFixt
     }
 
     [Fact]
-    public async Task SavingAnEmployeeStoresItsFaceDeviceRecord()
+    public async Task GrantRevokeAndEmployeeListsNeedTheirPermission()
+    {
+        var area = await host.PostAsync<AccessControlAreaDto>("access-control-area", new { name = "Vault" });
+        var employee = await host.InsertAsync(new Employee { Name = "Sun" });
+        var refused = host.ClientWithout("AccessControl.AccessControlAreaEmployee");
+
+        Assert.Equal(HttpStatusCode.Forbidden, (await host.SendAsync(HttpMethod.Post, "access-control-area-employee", new { areaId = area.Id, employeeId = employee.Id }, refused)).StatusCode);
+        Assert.DoesNotContain(await host.ListAsync<AccessControlAreaEmployee>(), x => x.AreaId == area.Id);
+        await host.PostAsync<AccessControlAreaEmployeeDto>("access-control-area-employee", new { areaId = area.Id, employeeId = employee.Id });
+        Assert.Equal(HttpStatusCode.Forbidden, (await host.SendAsync(HttpMethod.Delete, $"access-control-area-employee?areaId={area.Id}&employeeId={employee.Id}", client: refused)).StatusCode);
+        Assert.Single(await host.ListAsync<AccessControlAreaEmployee>(), x => x.AreaId == area.Id);
+        foreach (var list in new[] { "employee-list", "not-select-employee-list" })
+            Assert.Equal(HttpStatusCode.Forbidden, (await host.SendAsync(HttpMethod.Get, $"access-control-area-employee/{list}?areaId={area.Id}", client: refused)).StatusCode);
+    }
+
+    [Fact]
+    public async Task SavingAnEmployeeStoresItsFaceDeviceRecordAndDeletingItAnInactiveOne()
     {
         var employee = await host.InsertAsync(new Employee { Code = "RY9", Name = "Zhao", CardNo = "0009", HeadImageUrl = "/faces/9.jpg" });
 
         var cust = Assert.Single(await host.ListAsync<XztecoCust>(), x => x.AsyncId == employee.Id.ToString());
-        Assert.Equal(("RY9", "Zhao", "0009", "/faces/9.jpg"), (cust.CustCode, cust.CustName, cust.CardNo, cust.FaceImageUrl));
+        Assert.Equal(("RY9", "Zhao", "0009", "/faces/9.jpg", 1), (cust.CustCode, cust.CustName, cust.CardNo, cust.FaceImageUrl, cust.Status));
+
+        using (var scope = host.Services.CreateScope())
+            await scope.ServiceProvider.GetRequiredService<IRepository<Employee, Guid>>().DeleteAsync(employee);
+
+        Assert.Equal([0, 1], (await host.ListAsync<XztecoCust>()).Where(x => x.AsyncId == employee.Id.ToString()).Select(x => x.Status).Order());
     }
 }

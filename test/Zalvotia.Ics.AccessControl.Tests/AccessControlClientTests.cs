@@ -2,6 +2,7 @@ using System.Net;
 using Volo.Abp.Application.Dtos;
 using Xunit;
 using Zalvotia.Ics.AccessControl.AccessControlAreas.Dtos;
+using Zalvotia.Ics.AccessControl.AccessControlClients;
 using Zalvotia.Ics.AccessControl.AccessControlClients.Dtos;
 using Zalvotia.Ics.Face.Clients;
 
@@ -55,7 +56,7 @@ public class AccessControlClientTests(AccessControlHost host) : IClassFixture<Ac
     }
 
     [Fact]
-    public async Task UpdateRefusesACodeThatAnotherFaceDeviceHolds()
+    public async Task CreateAndUpdateRefuseACodeThatAnotherFaceDeviceHolds()
     {
         var face = await host.InsertAsync(new FaceClient { Name = "Face 2" });
         await host.PostAsync<AccessControlFaceClientDto>("access-control-face-client", new { code = "FD3", faceId = face.Id });
@@ -65,5 +66,10 @@ public class AccessControlClientTests(AccessControlHost host) : IClassFixture<Ac
 
         Assert.Equal(HttpStatusCode.Forbidden, response.StatusCode);
         Assert.Contains("设备号[FD3]被点用", await response.Content.ReadAsStringAsync());
+
+        var created = await host.SendAsync(HttpMethod.Post, "access-control-face-client", new { code = "FD3", faceId = face.Id });
+
+        Assert.Equal(HttpStatusCode.Forbidden, created.StatusCode);
+        Assert.Single(await host.ListAsync<AccessControlFaceClient>(), x => x.Code == "FD3");
     }
 }

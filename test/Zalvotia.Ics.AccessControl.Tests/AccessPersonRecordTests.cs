@@ -71,5 +71,7 @@ public class AccessPersonRecordTests(AccessControlHost host) : IClassFixture<Acc
         var response = await host.SendAsync(HttpMethod.Get, "access-person-record", client: host.ClientWithout("AccessControl.AccessPersonRecord"));
 
         Assert.Equal(HttpStatusCode.Forbidden, response.StatusCode);
+        var report = await host.SendAsync(HttpMethod.Get, "access-person-record/report-list", client: host.ClientWithout("AccessControl.AccessPersonRecord"));
+        Assert.Equal(HttpStatusCode.Forbidden, report.StatusCode);
     }
 }

@@ -42,6 +42,7 @@ namespace Zalvotia.Ics.AccessControl.AccessControlAreas
 
         public virtual async Task<AccessControlAreaEmployeeDto> CreateAsync(CreateUpdateAccessControlAreaEmployeeDto input)
         {
+            await CheckPolicyAsync(GetPolicyName);
             var entity = await _repository.FindAsync(x => x.AreaId==input.AreaId && x.EmployeeId==input.EmployeeId);
             if (entity == null)
             {
@@ -56,6 +57,7 @@ namespace Zalvotia.Ics.AccessControl.AccessControlAreas
             return await MapToGetListOutputDtoAsync(entity);
         }
         public virtual async Task DeleteAsync(CreateUpdateAccessControlAreaEmployeeDto input) {
+            await CheckPolicyAsync(GetPolicyName);
 
             var entity = await _repository.FindAsync(x => x.AreaId == input.AreaId && x.EmployeeId == input.EmployeeId);
             if (entity!=null) {
@@ -70,6 +72,7 @@ namespace Zalvotia.Ics.AccessControl.AccessControlAreas
         /// <returns></returns>
         public virtual async Task<PagedResultDto<EmployeeDto>> GetEmployeeListAsync(AccessControlAreaEmployeePagedAndSortedResultRequestDto input)
         {
+            await CheckPolicyAsync(GetListPolicyName);
 
             if (string.IsNullOrEmpty(input.Sorting))
             {
@@ -98,6 +101,7 @@ namespace Zalvotia.Ics.AccessControl.AccessControlAreas
         /// <param name="input"></param>
         /// <returns></returns>
         public virtual async Task<PagedResultDto<EmployeeDto>> GetNotSelectEmployeeListAsync(AccessControlAreaEmployeePagedAndSortedResultRequestDto input) {
+            await CheckPolicyAsync(GetListPolicyName);
             if (string.IsNullOrEmpty(input.Sorting))
             {
                 input.Sorting = "id";

@@ -43,6 +43,8 @@ public class AccessControlFaceClientAppService(IAccessControlFaceClientRepositor
     }
     public async override Task<AccessControlFaceClientDto> CreateAsync(CreateUpdateAccessControlFaceClientDto input)
     {
+        if (!await _repository.CheckCodeAsync(Guid.Empty, input.Code))
+            throw new Volo.Abp.UserFriendlyException($"设备号[{input.Code}]被点用",null,null,null,LogLevel.Warning);
         return await base.CreateAsync(input);
     }
 

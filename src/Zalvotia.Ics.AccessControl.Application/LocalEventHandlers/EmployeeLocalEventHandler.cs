@@ -33,7 +33,7 @@ namespace Zalvotia.Ics.AccessControl.LocalEventHandlers
 
                 CreateXztecoCustDto xztecoCust = new CreateXztecoCustDto()
                 {
-                    Status = 1,
+                    Status = eventData is EntityDeletedEventData<Employee> ? 0 : 1,
                     CustCode = entity.Code,
                     CustName = entity.Name,
                     CustDeptName = "",

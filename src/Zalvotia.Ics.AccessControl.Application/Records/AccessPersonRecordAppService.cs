@@ -171,6 +171,7 @@ public class AccessPersonRecordAppService : ReadOnlyAppService<AccessPersonRecor
     /// </summary>
     public virtual async Task<List<AccessPersonRecordDto>> GetReportListAsync(AccessPersonRecordExportExcelDto input)
     {
+        await CheckPolicyAsync(GetListPolicyName);
         var query = await _repository.GetQueryableAsync();
         query = await SetFilteredQueryAsync(query, input);
         query = ApplyDefaultSorting(query);
