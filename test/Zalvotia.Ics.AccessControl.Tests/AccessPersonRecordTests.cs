@@ -68,10 +68,11 @@ public class AccessPersonRecordTests(AccessControlHost host) : IClassFixture<Acc
     [Fact]
     public async Task ListWithoutItsPermissionAnswers403()
     {
-        var response = await host.SendAsync(HttpMethod.Get, "access-person-record", client: host.ClientWithout("AccessControl.AccessPersonRecord"));
+        var refused = host.ClientWithout("AccessControl.AccessPersonRecord");
+        var response = await host.SendAsync(HttpMethod.Get, "access-person-record", client: refused);
 
         Assert.Equal(HttpStatusCode.Forbidden, response.StatusCode);
-        var report = await host.SendAsync(HttpMethod.Get, "access-person-record/report-list", client: host.ClientWithout("AccessControl.AccessPersonRecord"));
+        var report = await host.SendAsync(HttpMethod.Get, "access-person-record/report-list", client: refused);
         Assert.Equal(HttpStatusCode.Forbidden, report.StatusCode);
     }
 }
