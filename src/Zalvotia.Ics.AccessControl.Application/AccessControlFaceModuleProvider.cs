@@ -55,8 +55,8 @@ public class AccessControlFaceModuleProvider : IFaceModuleProvider, IScopedDepen
         var groupIds = await GetClientGroupIdListAsync();
 
         var queryClient = (await _faceClientRepository.GetQueryableAsync())
-            .Where(@_ => @_.GroupId != null && groupIds.Contains(@_.GroupId!.Value))
-            .Select(@_ => @_.Id);
+            .Where(x => x.GroupId != null && groupIds.Contains(x.GroupId!.Value))
+            .Select(x => x.Id);
         return await _faceClientRepository.AsyncExecuter.ToListAsync(queryClient);
     }
 }

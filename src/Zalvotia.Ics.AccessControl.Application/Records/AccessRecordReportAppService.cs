@@ -43,7 +43,7 @@ public class AccessRecordReportAppService : AccessControlAppService, IAccessReco
         // 获取记录查询
         var query = await RecordRepository.GetQueryableAsync();
         // 组合查询
-        var subQuery = query.GroupBy(_ => new { _.BrushNo, _.ClientTime.Year, _.ClientTime.Month, _.ClientTime.Day }).Select(g => new { g.Key.BrushNo, g.Key.Year, g.Key.Month, g.Key.Day, Count = g.Count() }).GroupBy(_ => _.BrushNo).Select(g => new { BrushNo = g.Key, DayCount = g.Count() });
+        var subQuery = query.GroupBy(x => new { x.BrushNo, x.ClientTime.Year, x.ClientTime.Month, x.ClientTime.Day }).Select(g => new { g.Key.BrushNo, g.Key.Year, g.Key.Month, g.Key.Day, Count = g.Count() }).GroupBy(x => x.BrushNo).Select(g => new { BrushNo = g.Key, DayCount = g.Count() });
         var listCounts = await RecordRepository.AsyncExecuter.ToListAsync(subQuery);
 
         // 关联扫描次数
