@@ -87,13 +87,13 @@ namespace Zalvotia.Ics.AccessControl.AccessControlAreas
               .WhereIf(!string.IsNullOrEmpty(input.QueryString), x => x.Name.Contains(input.QueryString)
               || x.Phone.Contains(input.QueryString) || x.IdCard.Contains(input.QueryString)
               || x.CardNo.Contains(input.QueryString));;
-            var totle= query.Count(); 
+            var totalCount= query.Count(); 
                 query=query.OrderBy(input.Sorting)
                     .Skip(input.SkipCount)
                     .Take(input.MaxResultCount);
             var list=query.ToList();
             var dtos = await MapToGetListOutputDtosAsync(list);
-            return new PagedResultDto<EmployeeDto>(totle, dtos); 
+            return new PagedResultDto<EmployeeDto>(totalCount, dtos); 
         }
         /// <summary>
         /// 获取选择人员列表
@@ -115,14 +115,14 @@ namespace Zalvotia.Ics.AccessControl.AccessControlAreas
                   .WhereIf(!string.IsNullOrEmpty(input.QueryString), x =>x.Name.Contains(input.QueryString)
                   || x.Phone.Contains(input.QueryString) || x.IdCard.Contains(input.QueryString)
                   || x.CardNo.Contains(input.QueryString));
-            var totle = query.Count(); 
+            var totalCount = query.Count(); 
                query =query.OrderBy(input.Sorting)
                     .Skip(input.SkipCount)
                     .Take(input.MaxResultCount);
             var list = query.ToList(); 
             
             var dtos = await MapToGetListOutputDtosAsync(list);
-            return new PagedResultDto<EmployeeDto>(totle, dtos);
+            return new PagedResultDto<EmployeeDto>(totalCount, dtos);
            
         }
 
@@ -132,7 +132,7 @@ namespace Zalvotia.Ics.AccessControl.AccessControlAreas
 
             var employeeTypeList = await _employeeTypeRepository.GetListAsync();
             var departmentList = await _departmentRepository.GetListAsync();
-           var  dot=new List<EmployeeDto>();
+           var  dtos=new List<EmployeeDto>();
             foreach (var entity in entities)
             {
                 var dto= ObjectMapper.Map<Employee, EmployeeDto>(entity);
@@ -152,9 +152,9 @@ namespace Zalvotia.Ics.AccessControl.AccessControlAreas
                         dto.DepartmentName = dept.Name;
                     }
                 }
-                dot.Add(dto);
+                dtos.Add(dto);
             }
-            return dot;
+            return dtos;
         }
 
 
