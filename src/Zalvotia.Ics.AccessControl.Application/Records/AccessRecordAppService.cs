@@ -14,7 +14,6 @@ using Zalvotia.Ics.AccessControl.Records;
 using Zalvotia.Ics.OrganizationUnit.Employees;
 using Zalvotia.Ics.OrganizationUnit.Departments;
 using System.Linq.Dynamic.Core;
-using Zalvotia.Ics.AccessControl.Records.Dtos;
 
 
 namespace Zalvotia.Ics.AccessControl.Records
@@ -131,11 +130,11 @@ namespace Zalvotia.Ics.AccessControl.Records
 
             if (input.MemberType is not null)
             {
-                if (input.MemberType == Zalvotia.Ics.AccessControl.Enum.AccessControlMemberType.人员)
+                if (input.MemberType == AccessControlMemberType.人员)
                 {
                     queryable = queryable.Where(x => x.VehicleId == null);
                 }
-                else if (input.MemberType == Zalvotia.Ics.AccessControl.Enum.AccessControlMemberType.车辆)
+                else if (input.MemberType == AccessControlMemberType.车辆)
                 {
                     queryable = queryable.Where(x => x.VehicleId != null);
                 }
